@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Input used by AI cars; the AI writes inputValue directly.
+/// </summary>
+public class XAICarInput : XCarInput
+{
+
+}
