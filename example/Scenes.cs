@@ -20,6 +20,7 @@ public static class Scenes
     {
         GameObject go = new GameObject(name, types);
         go.transform.parent = parent;
+        go.transform.localPosition = Vector3.zero;
         return go;
     }
 

@@ -266,8 +266,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return parentTrans == null ? this : parentTrans.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int i) { return children[i]; }
 
         public Vector3 position
         {
@@ -491,13 +489,11 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1920, height = 1080;
-        public static bool fullScreen;
 
-        public static void SetResolution(int w, int h, bool full)
+        public static void SetResolution(int w, int h, bool fullScreen)
         {
             width = w;
             height = h;
-            fullScreen = full;
         }
     }
 
