@@ -24,11 +24,7 @@ public static class Scenes
         return go;
     }
 
-    static GameObject hidden(GameObject go)
-    {
-        go.SetActive(false);
-        return go;
-    }
+    static GameObject hidden(GameObject go) { go.SetActive(false); return go; }
 
     static Text text(string name, Transform parent) { return obj(name, parent, typeof(Text)).GetComponent<Text>(); }
 

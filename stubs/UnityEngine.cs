@@ -213,18 +213,10 @@ namespace UnityEngine
 
         internal void step()
         {
-            try
-            {
-                done = done || !routine.MoveNext();
-            }
-            catch (Exception e)
-            {
-                done = true;
-                Debug.LogException(e);
-            }
-            WaitForSeconds w = wait as WaitForSeconds;
-            if (w != null)
-                resumeAt = Time.time + w.seconds;
+            try { done = done || !routine.MoveNext(); }
+            catch (Exception e) { done = true; Debug.LogException(e); }
+            if (wait is WaitForSeconds)
+                resumeAt = Time.time + ((WaitForSeconds)wait).seconds;
         }
     }
 
@@ -317,7 +309,7 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point, normal;
+        public Vector3 normal;
     }
 
     /// <summary>What the physics hands a script on contact; whoever plays the physics builds it.</summary>
@@ -329,9 +321,7 @@ namespace UnityEngine
 
         public Collision(GameObject other, Vector3 relativeVelocity, params ContactPoint[] contacts)
         {
-            gameObject = other;
-            this.relativeVelocity = relativeVelocity;
-            this.contacts = contacts;
+            gameObject = other; this.relativeVelocity = relativeVelocity; this.contacts = contacts;
         }
     }
 
