@@ -166,9 +166,13 @@ public class XCarController : MonoBehaviour
     public void Update()
     {
         float dt = Time.deltaTime;
-        if (nitroAccelerating && (nitroLeft -= dt) <= 0)
+        if (nitroAccelerating)
         {
-            setNitroState(NosState.None, false);
+            nitroLeft -= dt;
+            if (nitroLeft <= 0)
+            {
+                setNitroState(NosState.None, false);
+            }
         }
         if (!isAI)
         {

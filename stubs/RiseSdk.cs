@@ -7,7 +7,7 @@ using UnityEngine;
 public class RiseSdk
 {
     public static readonly RiseSdk Instance = new RiseSdk();
-    public float answerDelay = 1;
+    const float answerDelay = 1;
 
     public void Rate() { Debug.Log("RiseSdk: Rate"); }
     public void ShowBanner(int position) { Debug.Log("RiseSdk: ShowBanner " + position); }

@@ -43,6 +43,7 @@ public class RaceTests : HostTest
         EventSystem.tap(button("Nitro"));
         Host.frame();
         Assert.Equal(XCarController.NosState.Step1, car.nitroState);
+        Assert.True(car.detectedPoints >= 2);
     }
 
     [Fact]
@@ -187,6 +188,8 @@ public class RaceTests : HostTest
         collide(rival, "OnCollisionEnter", side, Vector3.zero, new Vector3(-1, 0, 0));
         Assert.True(Vector3.Angle(car.runningForward, Vector3.forward) < 0.1f);
         Assert.InRange(rival.rigid.velocity.magnitude, 17.3f, 17.35f);
+        Host.frame();
+        Assert.InRange(car.currentSpeed, 17.3f, 17.5f);
         for (int i = 0; i < 59; i++)
             collide(rival, "OnCollisionStay", side, Vector3.forward, new Vector3(-1, 0, 0));
         Assert.Equal(59, car.stayHitRoadSideCount);
