@@ -36,12 +36,12 @@ public class UILoading : MonoBehaviour
     }
 
 	/// <summary>
-	/// loadingOperation is only assigned inside CoLoadLevel, so this assumes a load has started.
+	/// loadingOperation is only assigned inside CoLoadLevel, so nothing runs before a load has started.
 	/// The 0.99 threshold catches progress reaching 1, and loadingComplete makes the branch run
 	/// once.
 	/// </summary>
 	void FixedUpdate () {
-        if (loadingOperation.progress > 0.99 && !loadingComplete)
+        if (loadingOperation != null && loadingOperation.progress > 0.99 && !loadingComplete)
         {
             loadingComplete = true;
             XGlobal.gc();

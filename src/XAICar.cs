@@ -212,9 +212,11 @@ public class XAICar:XCar
             
             stayHitCount++;
             // More than 30 consecutive car-contact frames while also touching a wall counts as
-            // pinned; the car is flashed and reset after one second.
+            // pinned; the car is flashed and reset after one second, once until that reset.
             if(hittedRoadSide && stayHitCount > 30)
             {
+                if (carEngine.flashing)
+                    return;
                 carEngine.flashCar(true);
                 StartCoroutine(DelayInvoke.start(() =>
                 {

@@ -65,13 +65,14 @@ public class XCarCamera : MonoBehaviour
         // Unsubscribe first so a repeated Start never registers the handler twice.
         carEngine.OnNosStateChanged -= OnNosStateChanged;
         carEngine.OnNosStateChanged += OnNosStateChanged;
-        // Falls back to three default sets so every CameraMode index is valid.
-        if (cameraModeSet == null || cameraModeSet.Length < 1)
+        // Missing sets fall back to defaults so every CameraMode index is valid.
+        if (cameraModeSet == null || cameraModeSet.Length < 3)
         {
-            cameraModeSet = new CameraSet[3];
+            System.Array.Resize(ref cameraModeSet, 3);
             for (int i = 0; i < 3; i++)
             {
-                cameraModeSet[i] = new CameraSet();
+                if (cameraModeSet[i] == null)
+                    cameraModeSet[i] = new CameraSet();
             }
         }
         updateModeSet(intToMode(LocalDB.camMode));
@@ -181,10 +182,12 @@ public class XCarCamera : MonoBehaviour
             case XCarController.NosState.Step2:
                 // Blur turns on only if the player has enabled it in settings. It starts from zero
                 // and fades up to maxAmount.
-                if (radialBlur != null && !radialBlur.enabled  && LocalDB.blurState)
+                // A fade-out still running is stopped and the blur fades back up from where it is.
+                if (radialBlur != null && LocalDB.blurState)
                 {
                     Go.killAllTweensWithTarget(radialBlur);
-                    radialBlur.amount = 0;
+                    if (!radialBlur.enabled)
+                        radialBlur.amount = 0;
                     radialBlur.enabled = true;
                     Go.to(radialBlur, radialBlur.time, new GoTweenConfig().floatProp("amountNum", radialBlur.maxAmount, false));
                 }
