@@ -102,7 +102,7 @@ public class TipManager : MonoBehaviour
         // Callers pass -1 when hiding, which skips the lookups into the car tables.
         if (show && carIdx >= 0)
         {
-            getCarTip.Find("carkey/levels").GetComponent<Image>().sprite = XGlobal.instance.carRangeImg[(int)XGameConfigs.instance.cars[carIdx].carRangeId];
+            getCarTip.Find("carkey/levels").GetComponent<Image>().sprite = XGlobal.instance.carRangeImg[XGameConfigs.instance.cars[carIdx].carRangeId];
             getCarTip.Find("Image/Text").GetComponent<Text>().text = XGameConfigs.instance.cars[carIdx].name;
         }
     }
@@ -172,7 +172,7 @@ public class TipManager : MonoBehaviour
     /// </summary>
     public bool onBack()
     {
-        bool res = getCarTip.gameObject.activeSelf || payPushTip.gameObject.activeSelf || ratePushTip.gameObject.activeSelf || suggestion.gameObject.activeSelf || false;
+        bool res = getCarTip.gameObject.activeSelf || payPushTip.gameObject.activeSelf || ratePushTip.gameObject.activeSelf || suggestion.gameObject.activeSelf;
         setGetCarTip(false, -1);
         setPayPushTip(false, null);
         setRatePushTip(false);

@@ -75,7 +75,7 @@ public class UILoading : MonoBehaviour
         {
             taped = true;
 
-            var gameScene = FindObjectOfType<RaceScene>() as RaceScene;
+            var gameScene = FindObjectOfType<RaceScene>();
             gameScene.StartRacing();
             gameObject.SetActive(false);
 

@@ -200,7 +200,7 @@ public class XAICar:XCar
             carEngine.runningForward = trans.forward;
             // On sustained wall contact the speed magnitude is kept but redirected fully along the
             // wall.
-            rigid.velocity = carEngine.runningForward * rigid.velocity.magnitude * 1;
+            rigid.velocity = carEngine.runningForward * rigid.velocity.magnitude;
 
             checkStayHitRoadSide(colInfo.relativeVelocity.sqrMagnitude);
             rigid.angularVelocity = Vector3.zero;

@@ -74,7 +74,7 @@ public class XCar : MonoBehaviour
         {
             carEngine.stayHitRoadSideCount = 0;
         }
-        if (carEngine.stayHitRoadSideCount >= (60))
+        if (carEngine.stayHitRoadSideCount >= 60)
         {
             carEngine.stayHitRoadSideCount = 0;
             carEngine.resetCar();

@@ -80,7 +80,7 @@ public class XCarCamera : MonoBehaviour
 
     void Update()
     {
-        if ((bool)!carEngine || !GameUI.isReady)
+        if (!carEngine || !GameUI.isReady)
             return;
         curMaxFOV = curSet.maximumFOV;
         // FOV widens with speed and reaches maximumFOV at 50 units per second; the 0.02 factor
@@ -92,7 +92,7 @@ public class XCarCamera : MonoBehaviour
 
     void LateUpdate()
     {
-        if ((bool)!carEngine || !(bool)carRigid || !GameUI.isReady)
+        if (!carEngine || !carRigid || !GameUI.isReady)
             return;
         Quaternion targetRotateQuaternion = carEngine.trans.rotation;
         Vector3 velocity = carRigid.velocity;
