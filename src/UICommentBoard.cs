@@ -29,8 +29,8 @@ public class UICommentBoard : MonoBehaviour {
         // Converts the screen point into canvas-local space, because lineEnd is positioned in UI
         // coordinates.
         RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, screenPos, mainCamera, out localPos);
-        RectTransform lineRendererRect = lineEnd.transform as RectTransform;
-        lineRendererRect.localPosition = localPos;
+        RectTransform lineEndRect = lineEnd as RectTransform;
+        lineEndRect.localPosition = localPos;
 
         // The LineRenderer takes world positions, so it uses the anchors' world positions after
         // lineEnd has moved.

@@ -43,19 +43,19 @@ public class XCar : MonoBehaviour
     /// </summary>
     public void fixLocalEulerAngle()
     {
-        Vector3 eularAngle = trans.localEulerAngles;
-        if (Mathf.DeltaAngle(eularAngle.x, -2) < 0)
-            eularAngle.x = -2;
-        float deltaZAngle = Mathf.DeltaAngle(eularAngle.z, 0);
+        Vector3 eulerAngle = trans.localEulerAngles;
+        if (Mathf.DeltaAngle(eulerAngle.x, -2) < 0)
+            eulerAngle.x = -2;
+        float deltaZAngle = Mathf.DeltaAngle(eulerAngle.z, 0);
         if (deltaZAngle < -2)
         {
-            eularAngle.z = 2;
+            eulerAngle.z = 2;
         }
         else if (deltaZAngle > 2)
         {
-            eularAngle.z = -2;
+            eulerAngle.z = -2;
         }
-        trans.localEulerAngles = eularAngle;
+        trans.localEulerAngles = eulerAngle;
     }
 
     public void checkStayHitRoadSide(float relativeSqrMagnitude)
