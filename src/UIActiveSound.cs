@@ -18,8 +18,8 @@ public class UIActiveSound : MonoBehaviour
             if (delayTime > 0)
             {
                 DelayInvoke.delayDo(() => {
-                    // If the component or its object was disabled or destroyed during the delay, the sound is
-                    // skipped.
+                    // If the component or its object was disabled or destroyed during the delay,
+                    // the sound is skipped.
                     if (this != null && enabled && gameObject.activeInHierarchy) {
                         randSoundIdx = UnityEngine.Random.Range(0, activeSoundNames.Length);
                         AudioPlayer.instance.playSound(activeSoundNames[randSoundIdx]);
